@@ -31,6 +31,11 @@ namespace UnityEngine
         {
             lock (Log) Log.Clear();
             OnLog = message => { };
+            foreach (GameObject go in gameObjects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             gameObjects.Clear();
             destroyQueue.Clear();
             coroutines.Clear();
