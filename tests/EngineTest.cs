@@ -34,6 +34,7 @@ public abstract class EngineTest : IDisposable
 
     public virtual void Dispose()
     {
+        Assert.DoesNotContain(Engine.Log, message => message.StartsWith("Exception"));
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 
