@@ -97,8 +97,7 @@ public static class SceneSwitch
         },
         MinimumDelay));
 
-        // Progress is passed to onLoading only here. The inner coroutine never calls it, so
-        // listeners get no updates while loading.
+        // The inner coroutine passes the progress to onLoading once a frame while loading.
         LoadingBehaviour.StartCoroutine(LoadSceneAsync(sceneName, async => onLoading(Mathf.Lerp(0, 1, async.progress)),
         async =>
         {
@@ -129,6 +128,7 @@ public static class SceneSwitch
         // would never end.
         while (operation.progress < 0.9f)
         {
+            onLoading(operation);
             yield return null;
         }
         onDone(operation);

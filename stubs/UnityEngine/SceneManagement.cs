@@ -92,7 +92,6 @@ namespace UnityEngine.SceneManagement
                     if (go && go.transform.parent == null && !go.dontDestroyOnLoad) Engine.DestroyNow(go);
                 activeScene = sceneName;
             }
-            Debug.Log("Scene loaded: " + sceneName + (mode == LoadSceneMode.Additive ? " (additive)" : ""));
             if (Engine.scenes.TryGetValue(sceneName, out Action build)) build();
         }
     }
