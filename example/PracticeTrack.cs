@@ -35,8 +35,6 @@ public static class PracticeTrack
         play.LevelInitializer.TrackPrefab = track;
 
         FireAndIceController balls = Child<FireAndIceController>(root, "Fire And Ice");
-        balls.Fire = Child<Transform>(balls.gameObject, "Fire");
-        balls.Ice = Child<Transform>(balls.gameObject, "Ice");
         balls.ClapAudioSource = balls.gameObject.AddComponent<AudioSource>();
         balls.ClapSound = Clip("clap", 0.1f);
         balls.StartCountController = Child<StartCountController>(root, "Start Count");

@@ -23,7 +23,6 @@ public class FireAndIceController : MonoBehaviour
     public AudioClip ClapSound;
     public StartCountController StartCountController;
     public TrackPlayController PlayController;
-    public Transform Fire, Ice;
     /// <summary>
     /// Timing windows, in degrees either side of the next tile.
     /// </summary>
@@ -31,9 +30,7 @@ public class FireAndIceController : MonoBehaviour
     public UnityEvent onFinishTrack = new UnityEvent();
 
     private bool rotating;
-    private bool fireIsPivot = true;
     private TileController aimedFrom;
-    private float aimAngle;
 
     public void Init()
     {
@@ -43,7 +40,6 @@ public class FireAndIceController : MonoBehaviour
         rotating = false;
         Flipable = false;
         SetEnd(Tile, -1);
-        PlaceBalls();
     }
 
     public void StartRotate()
@@ -57,25 +53,6 @@ public class FireAndIceController : MonoBehaviour
         if (rotating)
         {
             RotateAngle += TorqueSpeed * Time.deltaTime;
-        }
-        PlaceBalls();
-    }
-
-    void PlaceBalls()
-    {
-        if (Tile == null || Fire == null || Ice == null)
-        {
-            return;
-        }
-        TileController next = Tile.getTile(1);
-        Transform pivot = fireIsPivot ? Fire : Ice;
-        Transform moving = fireIsPivot ? Ice : Fire;
-        pivot.position = Tile.transform.position;
-        if (next != null)
-        {
-            float radius = Vector3.Distance(next.transform.position, Tile.transform.position);
-            float angle = (aimAngle + RotateAngle) * Mathf.Deg2Rad;
-            moving.position = Tile.transform.position + new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0) * radius;
         }
     }
 
@@ -105,7 +82,6 @@ public class FireAndIceController : MonoBehaviour
         ScoreType score = Mathf.Abs(late) <= PerfectAngle ? ScoreType.Perfect : Mathf.Abs(late) <= GreatAngle ? ScoreType.Great : ScoreType.Bad;
         missed = score == ScoreType.Bad;
         Tile = next;
-        fireIsPivot = !fireIsPivot;
         SetEnd(Tile, -1);
         PlayController.AddScore(score);
         if (Tile.getTile(1) == null)
@@ -133,7 +109,6 @@ public class FireAndIceController : MonoBehaviour
         {
             return;
         }
-        aimAngle = tile.Direction(end);
         RotateAngle -= FuncMath.laydau(TorqueSpeed) * tile.TravelAngle(end, FuncMath.laydau(TorqueSpeed));
     }
 

@@ -84,7 +84,7 @@ public class TileController : MonoBehaviour
         return angle <= 0.01f ? 360 : angle;
     }
 
-    public float Direction(TileController to)
+    float Direction(TileController to)
     {
         Vector3 delta = to.transform.position - transform.position;
         return Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg;

@@ -25,8 +25,6 @@ namespace UnityEngine
             Engine.gameObjects.Add(this);
         }
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeInHierarchy
         {
             get { return !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -55,18 +53,6 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            T found = GetComponent<T>();
-            if (found != null && (object)found as Object) return found;
-            foreach (Transform child in transform.children)
-            {
-                found = child.gameObject.GetComponentInChildren<T>();
-                if ((object)found as Object) return found;
-            }
-            return default(T);
         }
 
         public void SetActive(bool value)

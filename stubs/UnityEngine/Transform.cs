@@ -60,8 +60,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
-
         List<Transform> Siblings()
         {
             if (_parent != null) return _parent.children;
