@@ -212,6 +212,9 @@ public class ServiceControl : MonoBehaviour {
     }
 void PlayVideo()
 {
+    videoPlayer.url = GetCachePath(input);
+    videoPlayer.Play();
+    tv.SetActive(true);
 }
 
     void AdsInfor_Save(AdsInfor adsInfor)
