@@ -77,7 +77,7 @@ namespace Firebase.Messaging
 namespace Firebase.RemoteConfig
 {
     public enum LastFetchStatus { Success, Failure, Pending }
-    public enum FetchFailureReason { Invalid, Throttled, Error }
+    public enum FetchFailureReason { Throttled, Error }
 
     public class ConfigInfo
     {

@@ -1,8 +1,7 @@
-// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): an ad unit loads a frame after
-// LoadAd, and a shown ad opens, (rewarded) rewards and closes; a shown ad is used up until the next
-// load. Ad network consents and mediation extras are only taken.
+// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api) and its Vungle, UnityAds and AppLovin
+// mediation classes: an ad loads a frame after LoadAd; a shown ad is used up until the next load, and
+// a shown rewarded ad opens, starts, rewards and closes. Consents and mediation extras are only taken.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -12,11 +11,7 @@ namespace GoogleMobileAds.Api
         public string Message;
     }
 
-    public class Reward : EventArgs
-    {
-        public string Type = "reward";
-        public double Amount = 1;
-    }
+    public class Reward : EventArgs { }
 
     public abstract class MediationExtras
     {
@@ -36,18 +31,6 @@ namespace GoogleMobileAds.Api
     {
         public static void SetiOSAppPauseOnBackground(bool pause) { }
         public static void Initialize(string appId) { }
-
-        /// <summary>Finishes a load on the next frame of the engine stand-in.</summary>
-        internal static void NextFrame(Action action)
-        {
-            Action tick = null;
-            tick = () =>
-            {
-                Engine.frameTickers.Remove(tick);
-                action();
-            };
-            Engine.frameTickers.Add(tick);
-        }
     }
 
     public class InterstitialAd
@@ -55,13 +38,12 @@ namespace GoogleMobileAds.Api
         bool loaded;
         public event EventHandler<EventArgs> OnAdLoaded = (sender, args) => { };
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad = (sender, args) => { };
-        public event EventHandler<EventArgs> OnAdClosed = (sender, args) => { };
 
         public InterstitialAd(string adUnitId) { }
 
         public void LoadAd(AdRequest request)
         {
-            MobileAds.NextFrame(() =>
+            new AsyncOperation(1, () =>
             {
                 loaded = true;
                 OnAdLoaded(this, EventArgs.Empty);
@@ -70,12 +52,7 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded() { return loaded; }
 
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            OnAdClosed(this, EventArgs.Empty);
-        }
+        public void Show() { loaded = false; }
     }
 
     public class RewardBasedVideoAd
@@ -94,7 +71,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            MobileAds.NextFrame(() =>
+            new AsyncOperation(1, () =>
             {
                 loaded = true;
                 OnAdLoaded(this, EventArgs.Empty);

@@ -2,17 +2,11 @@
 // loadInterstitial, and a rewarded video is always available; showing one raises its events
 // (opened, started, ended, rewarded, closed) as the SDK does.
 using System;
-using GoogleMobileAds.Api;
+using UnityEngine;
 
-public class IronSourcePlacement
-{
-    public string getPlacementName() { return "DefaultRewardedVideo"; }
-}
+public class IronSourcePlacement { }
 
-public class IronSourceError
-{
-    public string getDescription() { return ""; }
-}
+public class IronSourceError { }
 
 public static class IronSourceAdUnits
 {
@@ -45,8 +39,6 @@ public static class IronSourceEvents
         onRewardedVideoAdClosedEvent();
     }
 
-    internal static void RewardedVideoAvailable(bool available) { onRewardedVideoAvailabilityChangedEvent(available); }
-
     internal static void RewardedVideoShowFailed() { onRewardedVideoAdShowFailedEvent(new IronSourceError()); }
 }
 
@@ -65,12 +57,11 @@ public class IronSource
     public void init(string appKey, params string[] adUnits)
     {
         initialized = true;
-        IronSourceEvents.RewardedVideoAvailable(true);
     }
 
     public void loadInterstitial()
     {
-        if (initialized) MobileAds.NextFrame(() => interstitialReady = true);
+        if (initialized) new AsyncOperation(1, () => interstitialReady = true);
     }
 
     public bool isInterstitialReady() { return interstitialReady; }
