@@ -90,7 +90,7 @@ public abstract class EngineTest : IDisposable
         {
             if (condition()) return true;
             Engine.RunFrames(1);
-            if (i % 10 == 0) Thread.Sleep(1);
+            Thread.Sleep(1);
         }
         return condition();
     }

@@ -51,8 +51,6 @@ public class ServicesTests : EngineTest
     static int Logged(string start) { lock (Engine.Log) return Engine.Log.Count(line => line.StartsWith(start)); }
 
     /// <summary>RunUntil with room for work on the thread pool, which may wait a second for a thread.</summary>
-    static bool Await(Func<bool> condition) { return RunUntil(condition, 30000); }
-
     [Fact]
     public void InterstitialShowsOncePerTimeradAndOnResume()
     {
@@ -102,7 +100,7 @@ public class ServicesTests : EngineTest
     public void PromotionVideoIsCachedReusedAndReplaced()
     {
         ServiceControl services = NewServiceControl(7);
-        Assert.True(Await(() => PlayerPrefs.HasKey("adsInfor")));
+        Assert.True(RunUntil(() => PlayerPrefs.GetString("adsInfor") != ""));
         Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(Cache(7)));
 
         services.HideAds(); // same ID: no new download
@@ -111,19 +109,19 @@ public class ServicesTests : EngineTest
 
         services.input = Promotion(8);
         services.HideAds();
-        Assert.True(Await(() => File.Exists(Cache(8))));
+        Assert.True(RunUntil(() => File.Exists(Cache(8))));
         Assert.False(File.Exists(Cache(7)));
         Assert.Equal(8, JsonUtility.FromJson<AdsInfor>(PlayerPrefs.GetString("adsInfor")).ID);
 
         services.ClearCache();
-        Assert.False(PlayerPrefs.HasKey("adsInfor"));
+        Assert.False(PlayerPrefs.GetString("adsInfor") != "");
     }
 
     [Fact]
     public void PromotionPlaysTheCachedVideoAndItsLinkNeedsTheInternet()
     {
         ServiceControl services = NewServiceControl(7);
-        Assert.True(Await(() => PlayerPrefs.HasKey("adsInfor")));
+        Assert.True(RunUntil(() => PlayerPrefs.GetString("adsInfor") != ""));
         services.tv.SetActive(false);
         services.ShowAds();
         VideoPlayer player = services.GetComponent<VideoPlayer>();
@@ -147,8 +145,8 @@ public class ServicesTests : EngineTest
     {
         FirebaseRemoteConfig.ServerValues = new Dictionary<string, string> { { "adduration", "45" } };
         NewServiceControl(0);
-        Assert.True(Await(() => GlobalVariable.timerad == 45));
-        Assert.True(Await(() => Logged("Firebase Messaging Initialized") > 0));
+        Assert.True(RunUntil(() => GlobalVariable.timerad == 45));
+        Assert.True(RunUntil(() => Logged("Firebase Messaging Initialized") > 0));
         Assert.Contains("beattiles", FirebaseMessaging.Topics);
 
         FirebaseMessaging.Send(new FirebaseMessage { Notification = new FirebaseNotification { Title = "New song" } });
