@@ -423,12 +423,10 @@ public class DanceTree
                 blankBehaviour.StartCoroutine(loadResourcesTrackAsync(ModePref.mode == ModePref.Mode.Easy, process => onLoading(Mathf.Lerp(0, 1, process)), (track) =>
                 {
                     Prefab = track;
+                    onLoading(1);
                     onDone(Prefab != null, "");
                     Object.Destroy(blankBehaviour.gameObject);
                 }));
-                // This runs right after the coroutine starts, not when it finishes. Listeners may
-                // therefore see 1 before the in-progress values and before onDone.
-                onLoading(1);
             }
             else //this is cloud song
             {
