@@ -55,9 +55,6 @@ public class LevelBundleDownloadController : MonoBehaviour {
                     LatestDownloadPercentage = www.progress;
                 }, (success, message) => {
                     onFinishDownload(success);
-                    if (!success) {
-                        DownloadAction();
-                    }
                 }, (size, message) => {
                     // Only the first mirror's message is kept, for reporting when all fail.
                     if (count == 1) {
