@@ -60,7 +60,7 @@ namespace UnityEngine
         public static AssetBundle LoadFromFile(string path)
         {
             string name = Path.GetFileName(path);
-            string[] lines = File.Exists(path) ? Encoding.UTF8.GetString(File.ReadAllBytes(path)).Split('\n') : new string[0];
+            string[] lines = File.Exists(path) ? File.ReadAllText(path, Encoding.UTF8).Split('\n') : new string[0];
             if (lines.Length == 0 || lines[0].Trim() != "AssetBundle" || loaded.Exists(b => b.name == name))
             {
                 Debug.LogError("Unable to open archive file: " + path);
