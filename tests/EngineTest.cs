@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -18,8 +22,13 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         Directory.CreateDirectory(DataPath);
-        ResetStatics(typeof(SongList).Assembly, null);
-        ResetStatics(typeof(Engine).Assembly, "UnityEngine");
+        Restart();
+    }
+
+    /// <summary>As a new run of the game: only what was saved under DataPath is kept.</summary>
+    protected void Restart()
+    {
+        ResetStatics();
         Engine.Reset(DataPath);
     }
 
@@ -28,17 +37,47 @@ public abstract class EngineTest : IDisposable
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 
-    /// <summary>Sets every static field back to its default and runs the type's initializer again.</summary>
-    static void ResetStatics(Assembly assembly, string skippedNamespace)
+    static List<Action> restores;
+
+    /// <summary>Puts every static field of the game and of the service stand-ins back as it was at
+    /// start-up: the field itself, a list's or dictionary's entries, and a plain object's fields.</summary>
+    static void ResetStatics()
     {
-        foreach (Type type in assembly.GetTypes())
+        if (restores == null)
         {
-            if (type.Name.StartsWith("<") || type.ContainsGenericParameters) continue;
-            if (skippedNamespace != null && type.Namespace != null && type.Namespace.StartsWith(skippedNamespace)) continue;
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, null);
-            type.TypeInitializer?.Invoke(null, null);
+            restores = new List<Action>();
+            foreach (Type type in typeof(SongList).Assembly.GetTypes().Concat(typeof(Engine).Assembly.GetTypes()))
+            {
+                if (type.Name.StartsWith("<") || type.ContainsGenericParameters || (type.Namespace ?? "").StartsWith("UnityEngine")) continue;
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsLiteral) restores.Add(Snapshot(field));
+            }
         }
+        foreach (Action restore in restores) restore();
+    }
+
+    static Action Snapshot(FieldInfo field)
+    {
+        object value = field.GetValue(null);
+        Action restore = () => { if (!field.IsInitOnly) field.SetValue(null, value); };
+        if (value is IDictionary dictionary)
+        {
+            var entries = dictionary.Keys.Cast<object>().Select(key => new DictionaryEntry(key, dictionary[key])).ToArray();
+            return restore + (() => { dictionary.Clear(); foreach (DictionaryEntry entry in entries) dictionary[entry.Key] = entry.Value; });
+        }
+        if (value is IList list && !list.IsFixedSize)
+        {
+            object[] items = list.Cast<object>().ToArray();
+            return restore + (() => { list.Clear(); foreach (object item in items) list.Add(item); });
+        }
+        if (value == null || value is UnityEngine.Object || value is Delegate || value is string || !value.GetType().IsClass) return restore;
+        foreach (FieldInfo member in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            object memberValue = member.GetValue(value);
+            restore += () => member.SetValue(value, memberValue);
+        }
+        return restore;
     }
 
     protected static void Frames(int count, float seconds = 1f / 60f) { Engine.RunFrames(count, seconds); }
