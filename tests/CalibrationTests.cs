@@ -41,6 +41,21 @@ public class CalibrationTests : EngineTest
     }
 
     [Fact]
+    public void WithAnImmortalLeadInPlayStartsOnTheFirstFootprintPastIt()
+    {
+        OpenCalibrate();
+        NaturallyCalibrateController.i.PlayControllerPrefab.LevelInitializer.TrackPrefab.ImmortalStart = 2;
+        NaturallyCalibrateController.i.Play();
+        TrackPlayController play = TrackPlayController.i;
+        Assert.True(RunUntil(() => play.Track.Tiles[1].TileState == TileController.State.Footprint, 120));
+        Assert.False(play.Track.isStarted);
+        Assert.True(RunUntil(() => play.Track.isStarted, 120));
+        Assert.Equal(TileController.State.Footprint, play.Track.Tiles[2].TileState);
+        Assert.Equal(TileController.State.Prepair, play.Track.Tiles[3].TileState);
+        Assert.InRange(play.TrackMusicPlayer.BackgroundAudioSource.played.Single(p => !p.oneShot).from, 0, 0.05f);
+    }
+
+    [Fact]
     public void PlusAndMinusNudgeTheOffsetRepeatWhileHeldAndReplay()
     {
         OpenCalibrate();
