@@ -130,7 +130,7 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (value is Events.UnityEventBase) return Activator.CreateInstance(type);
+            if (value is Events.UnityEvent) return Activator.CreateInstance(type);
             if (type.IsValueType) return value;
             if (!type.IsDefined(typeof(SerializableAttribute)) || type.Assembly == typeof(object).Assembly) return value;
             object result = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
