@@ -165,8 +165,15 @@ public class ServicesTests : EngineTest
         Frames(1);
         Assert.False(ads2 || services2 || main2);
 
+        Engine.RegisterScene("Menu", () => new GameObject("ShowAds").AddComponent<ShowAds>());
         SceneManager.LoadScene("Menu");
-        Frames(1);
+        Frames(2);
         Assert.True(ads && services && main);
+        int rewards = 0;
+        var onSuccess = new UnityEvent();
+        onSuccess.AddListener(() => rewards++);
+        ads.ShowAd(onSuccess); // a copy hooked to the rewarded ads would throw here
+        ads.ShowAd(onSuccess); // and here, through IronSource
+        Assert.Equal(2, rewards);
     }
 }

@@ -97,6 +97,9 @@ namespace UnityEngine
         {
             Time.Advance(frameSeconds);
             foreach (Action tick in frameTickers.ToArray()) tick();
+            // As in Unity, what was given to Destroy since the last frame (by an Awake in a scene load,
+            // say) is gone before the first Start.
+            DestroyPending();
             foreach (MonoBehaviour b in Behaviours())
             {
                 if (b.started || !b.enabled || b.destroyed) continue;
@@ -123,13 +126,18 @@ namespace UnityEngine
         /// <summary>Destroys what was given to Destroy, then carries out a scene load asked for this frame.</summary>
         internal static void EndOfFrame()
         {
+            DestroyPending();
+            SceneManagement.SceneManager.LoadPending();
+        }
+
+        static void DestroyPending()
+        {
             while (destroyQueue.Count > 0)
             {
                 Object[] pending = destroyQueue.ToArray();
                 destroyQueue.Clear();
                 foreach (Object o in pending) DestroyNow(o);
             }
-            SceneManagement.SceneManager.LoadPending();
         }
 
         internal static void DestroyNow(Object o)
