@@ -23,8 +23,15 @@ public class FireAndIceAutomaticPlay : MonoBehaviour
         }
         TileController from = balls.Tile;
         TileController next = from.getTile(1);
-        while (next != null && balls.Tile == from && (next.TouchDown ? PlayController.FlipFireAndIceDown() : PlayController.FlipFireAndIceUp()))
+        while (next != null && balls.Tile == from && (next.TouchDown || HasPendingTaps(from) ? PlayController.FlipFireAndIceDown() : PlayController.FlipFireAndIceUp()))
         {
         }
+    }
+
+    /// <summary>Combo taps, extra beats or heartbeat dots that still take a press on this tile.</summary>
+    static bool HasPendingTaps(TileController tile)
+    {
+        return tile.PreSubbeat > 0 && tile.PreSubbeatTransform != null && tile.PreSubbeatTransform.Subbeat > 0 || tile.Subbeats.Count > 0
+            || tile.HeartBeatTransform != null && tile.HeartBeatTransform.Dots.Count - 1 > tile.HeartBeatJump;
     }
 }

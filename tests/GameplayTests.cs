@@ -192,13 +192,18 @@ public class GameplayTests : EngineTest
     public void AutomaticPlayPlaysTheWholeTrackItself()
     {
         TrackPlayController play = PracticeTrack.Build("DUUDDU");
+        TileController combo = play.LevelInitializer.TrackPrefab.Tiles[2]; // followed by a release tile
+        combo.PreSubbeat = 2;
+        combo.PreSubbeatTransform = PracticeTrack.Child<PreSubbeatTransform>(combo.gameObject, "Combo");
+        Camera(out play.cameraFollower);
         play.AutomaticPlay = true;
-        int completed = 0, misses = 0;
+        int completed = 0, misses = 0, failed = 0;
         play.OnComplete += () => completed++;
         play.OnMissTap += count => misses++;
+        play.OnFail += () => failed++;
         Begin(play);
         Assert.True(RunUntil(() => completed == 1, 400));
-        Assert.Equal(0, misses);
+        Assert.Equal(0, misses + failed);
         Assert.All(play.Track.Tiles.Skip(1), tile => Assert.Equal(TileController.State.Footprint, tile.TileState));
     }
 
