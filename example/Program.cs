@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -10,9 +11,10 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: does the engine's part for this code. It makes what the first scene holds
 /// (MainGameController, ShowAds, ServiceControl), registers the Calibrate scene (the calibration
-/// screen over a practice track that plays itself), opens it with SceneSwitch.Calibrate and runs
-/// frames. Each typed line is a button of the screen: plus, minus, clap or back; lines are taken at
-/// most one a second, and the end of input ends the run two seconds later.
+/// screen over a practice track that plays itself after a lead-in), opens it with
+/// SceneSwitch.Calibrate and runs frames, printing each count-in note as it sounds. Each typed line is
+/// a button of the screen: plus, minus, clap or back; lines are taken at most one a second, and the
+/// end of input ends the run two seconds later.
 /// </summary>
 public static class Program
 {
@@ -43,14 +45,16 @@ public static class Program
         SceneSwitch.Calibrate();
         string scene = "";
         TrackPlayController shown = null;
+        int notes = 0;
         float lastLine = 0, end = float.MaxValue;
-        const float frame = 1f / 60f;
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        const float frame = 1f / 1000f; // short frames, so that a 5 ms change of the offset shows in the notes
         while (Time.unscaledTime < end)
         {
             Engine.RunFrames(1, frame);
-            if (realTime)
+            if (realTime && Time.unscaledTime > clock.Elapsed.TotalSeconds)
             {
-                Thread.Sleep(TimeSpan.FromSeconds(frame));
+                Thread.Sleep(1);
             }
             if (SceneManager.GetActiveScene().name != scene)
             {
@@ -60,7 +64,12 @@ public static class Program
             if (TrackPlayController.i != shown && TrackPlayController.i != null && TrackPlayController.i.Track != null)
             {
                 shown = TrackPlayController.i;
+                notes = 0;
                 Watch(shown, output);
+            }
+            if (shown)
+            {
+                notes = PrintNotes(shown, notes, output);
             }
             if (Time.unscaledTime - lastLine >= 1 && lines.TryTake(out string command))
             {
@@ -83,6 +92,18 @@ public static class Program
         }
         play.OnComplete += () => output.WriteLine("practice track complete");
         play.OnFail += () => output.WriteLine("practice track failed");
+    }
+
+    /// <summary>Prints each count-in note that the music's AudioSource played since the last call, with
+    /// its time from the track's begin; returns how many sounds it has played.</summary>
+    static int PrintNotes(TrackPlayController play, int printed, TextWriter output)
+    {
+        List<AudioSource.Played> played = play.TrackMusicPlayer.BackgroundAudioSource.played;
+        foreach (AudioSource.Played note in played.Skip(printed).Where(p => p.clip == play.Track.StartAudio.Clip))
+        {
+            output.WriteLine("count-in note: " + (note.time - play.Track.TrackBeginTime).ToString("F3") + " s after the track began");
+        }
+        return played.Count;
     }
 
     static void Press(string command, TextWriter output)
@@ -134,6 +155,7 @@ public static class Program
     public static void BuildCalibrateScene()
     {
         TrackPlayController practice = PracticeTrack.Build("DUDUDDUU");
+        practice.LevelInitializer.TrackPrefab.ImmortalStart = 4; // a lead-in: the count-in sounds until its last footprint
         practice.AutomaticPlay = true;
         var screen = new GameObject("Calibrate Screen");
         screen.SetActive(false);

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -28,6 +30,7 @@ public class CalibrationTests : EngineTest
         first.OnComplete += () => completedAt = Time.time;
         Assert.True(RunUntil(() => completedAt > 0, 600));
         NaturallyCalibrateController.i.PlayControllerPrefab.AutomaticPlay = false;
+        NaturallyCalibrateController.i.PlayControllerPrefab.LevelInitializer.TrackPrefab.ImmortalStart = 0; // a lead-in never fails
         Assert.True(RunUntil(() => first == null));
         Assert.InRange(Time.time - completedAt, 3, 3.05f);
 
@@ -211,5 +214,11 @@ public class CalibrationTests : EngineTest
         Assert.Contains("offset: 0.1 (shown 0.1)", text);
         Assert.Contains("clap", text);
         Assert.EndsWith("scene: Select Album", text.Trim());
+
+        // The count-in notes of the replay after the first plus sound 5 ms earlier.
+        string[] replays = text.Split("practice track played again");
+        Assert.Contains("offset: 0.105", replays[1]);
+        Func<int, float> firstNote = replay => float.Parse(Regex.Match(replays[replay], @"count-in note: ([\d.]+) s").Groups[1].Value, CultureInfo.InvariantCulture);
+        Assert.InRange(firstNote(1) - firstNote(2), 0.004f, 0.006f);
     }
 }
