@@ -461,11 +461,11 @@ public class DanceTree
                     };
                     controller.onTimeOut += () => 
                     {
+                        error = "Time out";
                         Object.Destroy(controller.gameObject);
-                        onDone(false, "Time out");
                     };
-                    // The outcome is decided when the controller is destroyed, so onSaved must
-                    // have fired before then for a success to be seen.
+                    // The outcome is decided when the controller is destroyed (a time-out too), so
+                    // onSaved must have fired before then for a success to be seen.
                     controller.onDestroy += () => 
                     {
                         if (isDownloadSuccess)

@@ -31,7 +31,7 @@ public static class FuncLevelBundle {
             onSaved(isSaveFileSuccess ? www.bytes.Length / 1048576.0f : -1, isSaveFileSuccess ? "" : "Save failed:"+SaveFileErrorMessage);
         }
         else {
-            onFinishDownload(false, "www.error");
+            onFinishDownload(false, www.error);
             onSaved(-1, www.error);
         }
     }
@@ -106,6 +106,10 @@ public static class FuncLevelBundle {
 
     private static IEnumerator loadTrackFromAssetBundle(string name, AssetBundle assetBundle, System.Action<float> onLoading, System.Action<TrackController> onDone) {
         onLoading(0);
+        if(assetBundle == null) {
+            onDone(null);
+            yield break;
+        }
         AssetBundleRequest myLoadedTrackAsync = assetBundle.LoadAssetAsync<GameObject>(name);
         while (!myLoadedTrackAsync.isDone) {
             onLoading(myLoadedTrackAsync.progress);
@@ -133,8 +137,9 @@ public static class FuncLevelBundle {
             foreach (AssetBundle bundle in AssetBundle.GetAllLoadedAssetBundles()) {
                 bundle.Unload(true);
             }
+            // A track prefab (a GameObject) goes with its bundle; UnloadAsset refuses one.
             foreach (Object playerSong in GameplayController.ResourcesObject) {
-                Resources.UnloadAsset(playerSong);
+                if (!(playerSong is GameObject)) Resources.UnloadAsset(playerSong);
             }
             GameplayController.ResourcesObject.Clear();
         }
@@ -146,7 +151,7 @@ public static class FuncLevelBundle {
             }
             // Assets are released, but the list keeps its entries on this path.
             for (int i = GameplayController.ResourcesObject.Count - 1; i >= 0; i--) {
-                if (!GameplayController.ResourcesObject[i].name.Contains(ignoreName)) {
+                if (!GameplayController.ResourcesObject[i].name.Contains(ignoreName) && !(GameplayController.ResourcesObject[i] is GameObject)) {
                     Resources.UnloadAsset(GameplayController.ResourcesObject[i]);
                 }
             }

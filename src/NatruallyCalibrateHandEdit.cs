@@ -24,8 +24,9 @@ public class NatruallyCalibrateHandEdit : MonoBehaviour {
     }
  
     public void AddDown() {
-        // Removes any repeater left from an earlier press so two holds never stack their
-        // increments.
+        // Removes any repeater or pending delay left from an earlier press so two holds never stack
+        // their increments.
+        StopAllCoroutines();
         Destroy(CalibrateAction);
         AddCalibrate(0.005f);
         StartCoroutine(FuncGO.delayCoroutine(() => {
@@ -48,6 +49,7 @@ public class NatruallyCalibrateHandEdit : MonoBehaviour {
     }
  
     public void MinusDown() {
+        StopAllCoroutines();
         Destroy(CalibrateAction);
         AddCalibrate(-0.005f);
         StartCoroutine(FuncGO.delayCoroutine(() => {

@@ -35,7 +35,7 @@ public class AdsInfor
 }
 /// <summary>
 /// Singleton that survives scene loads; a later copy destroys itself in Start before doing any
-/// setup.
+/// setup, while the first sets itself up even when Instance has already found it.
 /// </summary>
 public class ServiceControl : MonoBehaviour {
 
@@ -87,7 +87,7 @@ public class ServiceControl : MonoBehaviour {
     {
         // A second copy is destroyed and returns early, so Firebase handlers are subscribed only
         // once.
-        if(mInstance)
+        if(mInstance && mInstance != this)
         {
             Destroy(this.gameObject);
             return;
@@ -184,7 +184,7 @@ public class ServiceControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// The file is written only after the request finishes, and the save happens last, so a saved
+    /// The file is written only after the request succeeds, and the save happens last, so a saved
     /// entry always follows a written file.
     /// </summary>
     IEnumerator DownloadVideo(AdsInfor adsInfor)
@@ -198,6 +198,10 @@ public class ServiceControl : MonoBehaviour {
         WWW www = new WWW(adsInfor.videoUrl);
         Debug.Log("Downloading!" + adsInfor.videoUrl);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            yield break;
+        }
         var cachePath = GetCachePath(adsInfor);
         if (File.Exists(cachePath))
         {

@@ -36,7 +36,7 @@ public class ShowAds : MonoBehaviour
     public bool isremoveads = false;
     void Awake()
     {
-        if(mInstance)
+        if(mInstance && mInstance != this)
         {
             Destroy(this.gameObject);
             return;

@@ -340,9 +340,9 @@ public class TrackPlayController : MonoBehaviour
 
 				if (FireAndIce.Tile.PreSubbeat == 0)
 				{
-					// With PreSubbeat = 1 the divisor is 0, and float division gives infinity.
-					delta = maxZoom / (FireAndIce.Tile.getTile(1).PreSubbeat - 1);
-					angelDelta = maxRotate / (FireAndIce.Tile.getTile(1).PreSubbeat - 1);
+					// With PreSubbeat = 1 the whole zoom and tilt go in this one step.
+					delta = maxZoom / Mathf.Max(1, FireAndIce.Tile.getTile(1).PreSubbeat - 1);
+					angelDelta = maxRotate / Mathf.Max(1, FireAndIce.Tile.getTile(1).PreSubbeat - 1);
 				}
 				else
 				{

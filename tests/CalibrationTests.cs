@@ -84,6 +84,17 @@ public class CalibrationTests : EngineTest
         Frames(30);
         Assert.Equal(held - 0.005f, CalibratePref.Calibrate, 3);
 
+        // Plus and minus pressed together: no repeat goes on after both are released.
+        edit.AddDown();
+        Frames(6);
+        edit.MinusDown();
+        Frames(30);
+        edit.AddUp();
+        edit.MinusUp();
+        float released = CalibratePref.Calibrate;
+        Frames(30);
+        Assert.Equal(released, CalibratePref.Calibrate);
+
         edit.OpenTool();
         Frames(1);
         Assert.Equal("Calibrate Tool", Scene);

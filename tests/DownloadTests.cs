@@ -14,7 +14,8 @@ using Xunit;
 /// </summary>
 public class DownloadTests : EngineTest
 {
-    /// <summary>Serves Files by path; any other path is 404. Counts requests.</summary>
+    /// <summary>Serves Files by path; a path under /stall/ never answers; any other path is 404.
+    /// Counts requests.</summary>
     sealed class Server : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
@@ -39,6 +40,7 @@ public class DownloadTests : EngineTest
             try { context = listener.EndGetContext(result); listener.BeginGetContext(Serve, null); }
             catch (Exception) { return; }
             Interlocked.Increment(ref Requests);
+            if (context.Request.Url.AbsolutePath.StartsWith("/stall/")) return;
             byte[] body;
             Files.TryGetValue(context.Request.Url.AbsolutePath, out body);
             if (body == null) context.Response.StatusCode = 404;
@@ -122,6 +124,7 @@ public class DownloadTests : EngineTest
         Assert.Equal(1, server.Requests);
 
         FuncLevelBundle.UnloadAsset();
+        Assert.Empty(GameplayController.ResourcesObject);
         Assert.Equal((true, ""), Load(song));
         Assert.Same(track, song.GetTrack());
         Assert.Equal(1, server.Requests);
@@ -173,5 +176,22 @@ public class DownloadTests : EngineTest
         SongList.danceTree.CloudFile = new[] { server.Url + "up/" };
         Assert.False(Load(SongList.GetSong("amber")).ok);
         Assert.Equal(0, SongList.GetSong("amber").AssetSizePreference.value);
+
+        // A saved bundle that doesn't open is downloaded again.
+        Engine.RegisterBundleAsset("moveon.e", Track("moveon.e").gameObject);
+        server.Files["/up/Android/song.moveon"] = Bundle("moveon.e");
+        File.WriteAllText(Path.Combine(DataPath, "song.moveon"), "broken");
+        Assert.Equal((true, ""), Load(SongList.GetSong("moveon")));
+        Assert.Equal(Bundle("moveon.e"), File.ReadAllBytes(Path.Combine(DataPath, "song.moveon")));
+
+        // A mirror that never answers times out, and onDone hears it once.
+        SongList.danceTree.CloudFile = new[] { server.Url + "stall/" };
+        var results = new List<(bool, string)>();
+        SongList.GetSong("smash").LoadTrack(p => { }, (ok, error) => results.Add((ok, error)));
+        Frames(1);
+        Frames(1, 8f);
+        Frames(2);
+        Assert.Equal(new[] { (false, "Time out") }, results);
+        Assert.Null(LevelBundleDownloadController.GetProcessingDownloadSong(SongList.GetSong("smash")));
     }
 }

@@ -264,6 +264,22 @@ public class GameplayTests : EngineTest
     }
 
     [Fact]
+    public void APressBeforeASingleComboTapMovesTheCameraByAFiniteStep()
+    {
+        TrackPlayController play = PracticeTrack.Build("DD");
+        TileController combo = play.LevelInitializer.TrackPrefab.Tiles[1];
+        combo.PreSubbeat = 1;
+        combo.PreSubbeatTransform = PracticeTrack.Child<PreSubbeatTransform>(combo.gameObject, "Combo");
+        Camera(out play.cameraFollower);
+        Begin(play);
+        ToBeat(play);
+        Assert.True(play.FlipFireAndIceDown());
+        Frames(10);
+        Assert.True(float.IsFinite(play.cameraFollower.transform.position.z));
+        Assert.True(float.IsFinite(play.cameraFollower.transform.eulerAngles.z));
+    }
+
+    [Fact]
     public void ImmortalLeadInWindsBackInsteadOfFailingUntilPlayStarts()
     {
         TrackPlayController play = PracticeTrack.Build("DUDU");

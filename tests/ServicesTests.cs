@@ -42,6 +42,7 @@ public class ServicesTests : EngineTest
         services.tv = new GameObject("tv");
         services.obcrossinstall = new GameObject("crossinstall");
         services.txtShowName = new GameObject("name").AddComponent<Text>();
+        Assert.NotNull(ServiceControl.Instance); // as another script may ask before this Start
         Frames(1);
         return services;
     }
@@ -111,6 +112,12 @@ public class ServicesTests : EngineTest
         services.HideAds();
         Assert.True(RunUntil(() => File.Exists(Cache(8))));
         Assert.False(File.Exists(Cache(7)));
+        Assert.Equal(8, JsonUtility.FromJson<AdsInfor>(PlayerPrefs.GetString("adsInfor")).ID);
+
+        // A video that can't be fetched is neither cached nor recorded.
+        services.input = new AdsInfor(9, new Uri(Path.Combine(DataPath, "none.mp4")).AbsoluteUri, "http://127.0.0.1/game9", "Game 9");
+        services.HideAds();
+        Assert.False(RunUntil(() => File.Exists(Cache(9)), 300));
         Assert.Equal(8, JsonUtility.FromJson<AdsInfor>(PlayerPrefs.GetString("adsInfor")).ID);
 
         services.ClearCache();

@@ -29,8 +29,13 @@ namespace UnityEngine
             return request;
         }
 
-        /// <summary>Releases a loaded asset's memory; nothing here holds memory apart from the registered object.</summary>
-        public static void UnloadAsset(Object assetToUnload) { }
+        /// <summary>Releases a loaded asset's memory (nothing here holds any); as in Unity, a GameObject or
+        /// Component is refused.</summary>
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            if (assetToUnload is GameObject || assetToUnload is Component)
+                throw new ArgumentException("UnloadAsset may only be used on individual assets, not on GameObjects or Components");
+        }
     }
 
     public class ResourceRequest : YieldInstruction
