@@ -68,19 +68,24 @@ public class DownloadTests : EngineTest
         return Encoding.UTF8.GetBytes("AssetBundle\n" + string.Join("\n", names) + "\n");
     }
 
-    /// <summary>Runs LoadTrack to onDone, checking that a download runs only for a song without a
-    /// saved bundle. Frames run far faster than real time and the downloader takes 7 s of them
-    /// without progress for a stall, so no frame runs while a request is in flight.</summary>
+    /// <summary>Runs LoadTrack to onDone, checking that a download starts at once only for a song
+    /// without a saved bundle. Frames run far faster than real time and the downloader takes 7 s of
+    /// them without progress for a stall, so no frame runs while a request is in flight.</summary>
     static (bool ok, string error) Load(DanceTree.Song song, List<float> progress = null)
     {
         bool downloads = !song.isAssetAvailable();
         (bool ok, string error)? result = null;
         WWW request = null;
         song.LoadTrack(p => progress?.Add(p), (ok, error) => result = (ok, error));
-        LevelBundleDownloadController downloader = LevelBundleDownloadController.GetProcessingDownloadSong(song);
-        Assert.Equal(downloads, downloader != null);
-        if (downloader != null) downloader.onDownloading += www => request = www;
-        Assert.True(RunUntil(() => SpinWait.SpinUntil(() => request == null || request.isDone, 10000) && result.HasValue));
+        Assert.Equal(downloads, LevelBundleDownloadController.GetProcessingDownloadSong(song) != null);
+        LevelBundleDownloadController downloader = null;
+        Assert.True(RunUntil(() =>
+        {
+            // A download that a saved bundle's failure starts later is caught before its Start too.
+            if (downloader == null && (downloader = LevelBundleDownloadController.GetProcessingDownloadSong(song)) != null)
+                downloader.onDownloading += www => request = www;
+            return SpinWait.SpinUntil(() => request == null || request.isDone, 10000) && result.HasValue;
+        }));
         Assert.Null(LevelBundleDownloadController.GetProcessingDownloadSong(song));
         return result.Value;
     }
