@@ -334,7 +334,7 @@ public class TrackPlayController : MonoBehaviour
 			{
 				
 				float delta = 0.5f;
-				float angelDelta = 5f;
+				float angleDelta = 5f;
 
 				
 
@@ -342,14 +342,14 @@ public class TrackPlayController : MonoBehaviour
 				{
 					// With PreSubbeat = 1 the whole zoom and tilt go in this one step.
 					delta = maxZoom / Mathf.Max(1, FireAndIce.Tile.getTile(1).PreSubbeat - 1);
-					angelDelta = maxRotate / Mathf.Max(1, FireAndIce.Tile.getTile(1).PreSubbeat - 1);
+					angleDelta = maxRotate / Mathf.Max(1, FireAndIce.Tile.getTile(1).PreSubbeat - 1);
 				}
 				else
 				{
 					// For example, PreSubbeat 5 with maxZoom 1.5 and maxRotate 20 gives 0.375
 					// units and 5 degrees per tap.
 					delta = maxZoom / (FireAndIce.Tile.PreSubbeat - 1);
-					angelDelta = maxRotate / (FireAndIce.Tile.PreSubbeat - 1);
+					angleDelta = maxRotate / (FireAndIce.Tile.PreSubbeat - 1);
 				}
 				
 				
@@ -371,13 +371,13 @@ public class TrackPlayController : MonoBehaviour
 					if (FireAndIce.Tile.getTile(1).PreSubbeat > 0 || FireAndIce.Tile.presubbeatPressed % 2 == 1)
 					{
 						Debug.Log("PreSubbeat1");
-						cameraFollower.gameObject.transform.DORotate(new Vector3(0, 0, angelDelta), 0.05f)
+						cameraFollower.gameObject.transform.DORotate(new Vector3(0, 0, angleDelta), 0.05f)
 						              .SetRelative(true);
 					}
 					else
 					{
 						Debug.Log("PreSubbeat2");
-						cameraFollower.gameObject.transform.DORotate(new Vector3(0, 0, angelDelta), 0.05f)
+						cameraFollower.gameObject.transform.DORotate(new Vector3(0, 0, angleDelta), 0.05f)
 						              .SetRelative(true);
 					}
 				}
@@ -465,10 +465,6 @@ public class TrackPlayController : MonoBehaviour
 						gameplayController.SpectrumLive.View.SetSpectrumViaBeat();
 					}
 					Instantiate(bgEffect, objBackGround.transform);
-
-					TileController prepairTile = FireAndIce.Tile.getTile(1);
-					int count = 2;
-					TileController countTile = FireAndIce.Tile.getTile(count);
 
 					FireAndIce.Tile.transform.DOPunchScale(new Vector3(0.15f, -0.3f, 1.0f), 0.15f, 3, 0.1f);
 					if (grab)
@@ -614,7 +610,6 @@ public class TrackPlayController : MonoBehaviour
 		{
 			Debug.Log("jmp1");
 			TileController NextTile = FireAndIce.Tile.Index >= FireAndIce.Tile.Track.Tiles.Length - 1 ? null : FireAndIce.Tile.Track.Tiles[FireAndIce.Tile.Index + 1];
-			bool Missed = false;
 			FireAndIce.Tile.ActivePreSubbeat(true);
 			FireAndIce.Tile.ActiveHeartBeat();
 
@@ -623,10 +618,9 @@ public class TrackPlayController : MonoBehaviour
 			if (Flipped)
 			{
 				FireAndIce.Clap();
-				Missed = true;
 			}
 
-			Debug.Log("RightTap jump:" + Missed);
+			Debug.Log("RightTap jump:" + Flipped);
 			FireAndIce.SetEnd(FireAndIce.Tile, -1);
 			FireAndIce.Tile.ActiveSubbeat();
 			FireAndIce.Tile.ActiveHeartBeat();
@@ -665,9 +659,6 @@ public class TrackPlayController : MonoBehaviour
 					if (bgEffect)
 					{
 						bgEffect.Play();
-						TileController prepairTile = FireAndIce.Tile.getTile(1);
-						int count = 2;
-						TileController countTile = FireAndIce.Tile.getTile(count);
 
 						cameraFollower.gameObject.transform.DORotate(new Vector3(0, 0, 0), 0.05f);
 
@@ -743,7 +734,6 @@ public class TrackPlayController : MonoBehaviour
 			if (!FireAndIce.Flipable) return;
 			TileController NextTile = FireAndIce.Tile.Index >= FireAndIce.Tile.Track.Tiles.Length - 1 ? null : FireAndIce.Tile.Track.Tiles[FireAndIce.Tile.Index + 1];
 			
-			bool Missed = false;
 			FireAndIce.Tile.ActivePreSubbeat(true);
 			FireAndIce.Tile.ActiveHeartBeat();
 
@@ -752,7 +742,6 @@ public class TrackPlayController : MonoBehaviour
 			if (Flipped)
 			{
 				FireAndIce.Clap();
-				Missed = true;
 			}
 
 			FireAndIce.SetEnd(FireAndIce.Tile, -1);
@@ -797,9 +786,6 @@ public class TrackPlayController : MonoBehaviour
 					if (bgEffect)
 					{
 						bgEffect.Play();
-						TileController prepairTile = FireAndIce.Tile.getTile(1);
-						int count = 2;
-						TileController countTile = FireAndIce.Tile.getTile(count);
 
 						FireAndIce.Tile.transform.DOPunchScale(new Vector3(-0.3f, 0.15f, 1.0f), 0.15f, 3, 0.1f);
 						if (grab)
