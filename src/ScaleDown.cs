@@ -37,12 +37,12 @@ public class ScaleDown : MonoBehaviour
                 max = trackPlayController.Track.Tiles[i].transform.position;
             }
             
-            var makeimgtile = trackPlayController.Track.Tiles[i].transform.Find("View/Image").gameObject;
-            var imgrender = makeimgtile.GetComponent<SpriteRenderer>();
-            imgrender.sortingLayerName = "UI";
-            imgrender.sortingOrder = 101;
-            imgrender.color =new Color(1f,1f,1f,1f);
-            makeimgtile.GetComponent<TileLayerRegister> ()
+            var tileImage = trackPlayController.Track.Tiles[i].transform.Find("View/Image").gameObject;
+            var imageRenderer = tileImage.GetComponent<SpriteRenderer>();
+            imageRenderer.sortingLayerName = "UI";
+            imageRenderer.sortingOrder = 101;
+            imageRenderer.color =new Color(1f,1f,1f,1f);
+            tileImage.GetComponent<TileLayerRegister> ()
 				.isDoneGame = true;
 
             trackPlayController.Track.Tiles[i].gameObject.SetActive(true);
