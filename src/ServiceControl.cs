@@ -67,7 +67,7 @@ public class ServiceControl : MonoBehaviour {
     public GameObject tv;
 
     public GameObject obcrossinstall;
-    private List<AdsInfor> liinputinfor = new List<AdsInfor>();
+    private List<AdsInfor> adsInforList = new List<AdsInfor>();
     /// <summary>
     /// Falls back to a scene search when Start has not run yet, so it can return an instance whose
     /// Start has not run.
@@ -136,7 +136,7 @@ public class ServiceControl : MonoBehaviour {
     /// </summary>
     public void initcrossinstall()
     {
-        adsInfor_now = AdsInor_Load();
+        adsInfor_now = AdsInfor_Load();
         AdsInfor infornew = DownloadAdsInfor();
         if(adsInfor_now == null || (infornew !=null && infornew.ID != adsInfor_now.ID)){
             // Deletes the old file first so only one cached video is kept on disk.
@@ -163,9 +163,9 @@ public class ServiceControl : MonoBehaviour {
     /// </summary>
     public AdsInfor DownloadAdsInfor()
     {
-        if(liinputinfor.Count >0){
+        if(adsInforList.Count >0){
             try{
-                input = liinputinfor[UnityEngine.Random.Range(0,liinputinfor.Count)];
+                input = adsInforList[UnityEngine.Random.Range(0,adsInforList.Count)];
             }catch(System.Exception){
 
             }
@@ -247,7 +247,7 @@ void PlayVideo()
     /// When nothing is saved the string is empty; a parse exception returns null, which makes
     /// initcrossinstall fetch again.
     /// </summary>
-    AdsInfor AdsInor_Load()
+    AdsInfor AdsInfor_Load()
     {
         try
         {
