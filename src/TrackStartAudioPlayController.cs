@@ -51,10 +51,10 @@ public class TrackStartAudioPlayController : MonoBehaviour
 			}
 			else
 			{
-				float timeStat = Time.time - lastPlayTime;
+				float elapsed = Time.time - lastPlayTime;
 				// Corrects for drift. If 0.55 s passed against a 0.5 s cycle, the next delay is
 				// 0.45 s.
-				delay = nextPlay + (nextPlay - timeStat);
+				delay = nextPlay + (nextPlay - elapsed);
 				lastPlayTime += nextPlay;
 			}
 			// Notes are played calibrate seconds early to make up for output latency.
