@@ -19,7 +19,7 @@ public class DanceTree
     public static string AssetBundlePrefix = "song.";
 
     /// <summary>
-    /// Base addresses for cloud downloads. The shown code in this file never reads it.
+    /// Base addresses for cloud downloads, read by LevelBundleDownloadController.GetDownloadUrls.
     /// </summary>
     public string[] CloudFile;
     public Album[] Albums;
@@ -146,7 +146,7 @@ public class DanceTree
         public float BPM;
         public int EasyRate, HardRate;
         /// <summary>
-        /// This list always starts empty per song. The shown catalogue never fills it.
+        /// This list always starts empty per song. The catalogue in SongList never fills it.
         /// </summary>
         public List<string> CloudFile = new List<string>();
 
